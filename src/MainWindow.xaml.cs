@@ -138,6 +138,10 @@ namespace CommandPlayer
         /// </summary>
         private void PanelMain_ModalDialog(string title, object icon, object content)
         {
+            // The panel's report ends the wait that BtnAuth_Click started.
+            this.WaitAuth.Visibility = Visibility.Collapsed;
+            this.BtnAuth.Visibility = Visibility.Visible;
+
             if (content == null)
                 return;
 
@@ -294,6 +298,8 @@ namespace CommandPlayer
                         Environment.SetEnvironmentVariable("DECODING_THREADS", "1");
                     }
                     _isPortable = true;
+                    // The title binding has read MainWindowTitle already.
+                    OnPropertyChanged("MainWindowTitle");
                 }
                 else if (args[i].CompareTo("-DEBUG") == 0)
                 {
