@@ -175,6 +175,8 @@ namespace Telerik.Windows.Controls
                 ResizeMode = ResizeMode,
                 ShowInTaskbar = false,
                 SizeToContent = SizeToContent.WidthAndHeight,
+                // Long lines wrap rather than widen the window past this.
+                MaxWidth = 800,
                 Content = this,
             };
 
