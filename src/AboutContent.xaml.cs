@@ -53,9 +53,15 @@ namespace CommandPlayer
                 // resolves.
                 string str = AppDomain.CurrentDomain.BaseDirectory + @"\license.rtf";
                 System.IO.FileStream risStream = new System.IO.FileStream(str, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                System.Windows.Documents.TextRange licenseTR = new System.Windows.Documents.TextRange(TxtLicense.Document.ContentStart, TxtLicense.Document.ContentEnd);
-                licenseTR.Load(risStream, DataFormats.Rtf);
-                risStream.Close();
+                try
+                {
+                    System.Windows.Documents.TextRange licenseTR = new System.Windows.Documents.TextRange(TxtLicense.Document.ContentStart, TxtLicense.Document.ContentEnd);
+                    licenseTR.Load(risStream, DataFormats.Rtf);
+                }
+                finally
+                {
+                    risStream.Close();
+                }
             }
             catch (Exception)
             {

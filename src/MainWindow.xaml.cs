@@ -386,19 +386,6 @@ namespace CommandPlayer
 
         private void MainWindow_Closing(object sender, CancelEventArgs e)
         {
-            // The main panel is disposed and released before the close can be cancelled below. A
-            // delayed close therefore happens after the panel is gone.
-            if (PanelMain != null)
-            {
-                PanelMain?.Dispose();
-                PanelMain = null;
-            }
-
-            if (LogService.Logger != null)
-            {
-                LogService.Logger = null;
-            }
-
             bool delaying = false;
             // Each decryption RadWindow is found through the owned windows, because the RadWindow
             // is the Content of its owned host Window.
@@ -428,6 +415,20 @@ namespace CommandPlayer
             // _applicationCloseDelayed lets that window's close callback close the main window
             // once it finishes.
             e.Cancel = delaying;
+
+            // The main panel and the logger are released only when the close goes ahead, so the
+            // window stays usable while a delayed close waits.
+            if (!delaying && PanelMain != null)
+            {
+                PanelMain?.Dispose();
+                PanelMain = null;
+            }
+
+            if (!delaying && LogService.Logger != null)
+            {
+                LogService.Logger = null;
+            }
+
             BusySpinner.BusyContent = Strings.Common_Working;
             BusySpinner.IsBusy = delaying;
         }
