@@ -25,21 +25,21 @@ namespace CommandPlayer
             #region Populate Version
             try
             {
-                String armString = String.Empty;
+                String bitnessSuffix = String.Empty;
                 // Only Amd64, IA64 and X86 get a suffix. An AnyCPU build reports MSIL, and then no
                 // bitness is shown.
                 if (System.Reflection.Assembly.GetExecutingAssembly().GetName().ProcessorArchitecture == System.Reflection.ProcessorArchitecture.Amd64 || System.Reflection.Assembly.GetExecutingAssembly().GetName().ProcessorArchitecture == System.Reflection.ProcessorArchitecture.IA64)
                 {
-                    armString = " (64bit)";
+                    bitnessSuffix = " (64bit)";
 
                 }
                 else if (System.Reflection.Assembly.GetExecutingAssembly().GetName().ProcessorArchitecture == System.Reflection.ProcessorArchitecture.X86)
                 {
-                    armString = " (32bit)";
+                    bitnessSuffix = " (32bit)";
 
                 }
 
-                TxtVersion.Text = Command.UI.Localization.Strings.AboutPanel_PlayerVersion + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version + armString;
+                TxtVersion.Text = Command.UI.Localization.Strings.AboutPanel_PlayerVersion + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version + bitnessSuffix;
             }
             catch (Exception)
             {
@@ -51,16 +51,16 @@ namespace CommandPlayer
             {
                 // BaseDirectory normally ends in a separator, and the doubled backslash still
                 // resolves.
-                string str = AppDomain.CurrentDomain.BaseDirectory + @"\license.rtf";
-                System.IO.FileStream risStream = new System.IO.FileStream(str, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                string licensePath = AppDomain.CurrentDomain.BaseDirectory + @"\license.rtf";
+                System.IO.FileStream licenseStream = new System.IO.FileStream(licensePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 try
                 {
                     System.Windows.Documents.TextRange licenseTR = new System.Windows.Documents.TextRange(TxtLicense.Document.ContentStart, TxtLicense.Document.ContentEnd);
-                    licenseTR.Load(risStream, DataFormats.Rtf);
+                    licenseTR.Load(licenseStream, DataFormats.Rtf);
                 }
                 finally
                 {
-                    risStream.Close();
+                    licenseStream.Close();
                 }
             }
             catch (Exception)
