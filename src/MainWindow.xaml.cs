@@ -75,7 +75,7 @@ namespace CommandPlayer
 
         private RadWindow MneReaderWindow;
 
-        private string _filename = "";
+        private string _commandLineFilename = "";
 
 
         string m_Filename = "";
@@ -221,13 +221,13 @@ namespace CommandPlayer
         /// A file named on the command line is opened only once the panel reports ready. The open
         /// is posted to the dispatcher so it runs after this event handler returns.
         /// </summary>
-        private void panelMain_PluginOnline(bool fileOpened)
+        private void panelMain_PluginOnline(bool isOnline)
         {
-            if (fileOpened && !string.IsNullOrEmpty(_filename))
+            if (isOnline && !string.IsNullOrEmpty(_commandLineFilename))
             {
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    OpenFile(_filename);
+                    OpenFile(_commandLineFilename);
                 }));
             }
         }
@@ -345,7 +345,7 @@ namespace CommandPlayer
                 }
                 else
                 {
-                    _filename = args[i];
+                    _commandLineFilename = args[i];
                 }
             }
         }
@@ -578,10 +578,10 @@ namespace CommandPlayer
             {
                 myRadWindow.Deactivated -= RadWindow_Deactivated;
                 myRadWindow.Close();
-                var ownerWind = myRadWindow.Owner as Window;
-                if (ownerWind != null)
+                var ownerWindow = myRadWindow.Owner as Window;
+                if (ownerWindow != null)
                 {
-                    ownerWind.Activate();
+                    ownerWindow.Activate();
                 }
             }
         }
@@ -740,8 +740,8 @@ namespace CommandPlayer
             if (!handledFile)
                 return;
 
-            RadWindow mneReader = sender as RadWindow;
-            mneReader?.Close();
+            RadWindow mneReaderWindow = sender as RadWindow;
+            mneReaderWindow?.Close();
 
         }
 
