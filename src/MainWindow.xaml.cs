@@ -234,9 +234,7 @@ namespace CommandPlayer
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            string[] args = Environment.GetCommandLineArgs();
-
-            ParseArgs(args);
+            ParseArgs(Environment.GetCommandLineArgs());
         }
 
         private void ParseArgs(string[] args)
@@ -394,7 +392,7 @@ namespace CommandPlayer
                 RadWindow r = w?.Content as RadWindow;
                 if (r != null)
                 {
-                    var decrypt = r?.Content as Decrypt;
+                    var decrypt = r.Content as Decrypt;
                     if (decrypt != null)
                     {
                         if (!decrypt.CanClose)
@@ -420,7 +418,7 @@ namespace CommandPlayer
             // window stays usable while a delayed close waits.
             if (!delaying && PanelMain != null)
             {
-                PanelMain?.Dispose();
+                PanelMain.Dispose();
                 PanelMain = null;
             }
 
@@ -450,7 +448,7 @@ namespace CommandPlayer
             {
                 // The header height comes from the theme resource because the row was collapsed to
                 // zero on entering fullscreen.
-                RowHeader.Height = new GridLength(double.Parse(FindResource("ApplicationHeaderHeight_Grid").ToString()));
+                RowHeader.Height = new GridLength((double)FindResource("ApplicationHeaderHeight_Grid"));
                 WindowMain.WindowState = _oldState;
                 this.SetResourceReference(StyleProperty, "WindowBorderlessStyle");
             }
@@ -635,7 +633,7 @@ namespace CommandPlayer
             }
             catch (Exception ex)
             {
-                LOG.Error("Exception opening PDF guide (" + (pdfPath) + ")", ex.Message);
+                LOG.Error("Exception opening PDF guide (" + pdfPath + ")", ex.Message);
             }
         }
 
@@ -735,9 +733,7 @@ namespace CommandPlayer
         /// </summary>
         private void MneReaderWindow_PreviewDropFile(object sender, DragEventArgs e)
         {
-            bool handledFile = HandleDroppedFile(e);
-
-            if (!handledFile)
+            if (!HandleDroppedFile(e))
                 return;
 
             RadWindow mneReaderWindow = sender as RadWindow;
