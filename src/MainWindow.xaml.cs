@@ -501,9 +501,9 @@ namespace CommandPlayer
                     // The open is deferred so the drop event completes before any dialog or window
                     // that opening may show.
                     Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    OpenFile(file);
-                        }));
+                    {
+                        OpenFile(file);
+                    }));
 
                     // True tells the decryption window's drop handler that a file was taken, so it
                     // can close itself.
